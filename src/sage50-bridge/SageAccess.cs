@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using SageDataObject220;
+
+namespace sage50_bridge
+{
+    partial class SageAccess
+    {
+        public WorkSpace Workspace;
+        
+        // achieves "Pagination" of splits by selecting the start index and count from the total set of Splits loaded in Sage 50
+        public void GetSplitsByRange(int start, int count)
+        {
+            Connect();
+
+            var result = new SplitDump();
+            dynamic data = Workspace.CreateObject("SplitData");
+
+            result.recordCount = (int)data.Count;
+
+            for (var i = 0; i < count; i++)
+            {
+                data.Read(start + i);
+
+                if (data.RecordNumber != start + i)
+                    break;
+
+                result.AddRecord(data);
+            }
+
+            JSONOut.Data(result);
+        }
+
+
+        // achieves "Pagination" of splits by iterating through a complete list of splits that need to be loaded
+        public void GetSplits(List<int> splits)
+        {
+            Connect();
+
+            var result = new SplitDump();
+            dynamic data = Workspace.CreateObject("SplitData");
+
+            result.recordCount = (int)data.Count;
+
+            foreach (var split in splits)
+            {
+                data.Read(split);
+                result.AddRecord(data);
+            }
+
+            JSONOut.Data(result);
+        }
+    }
+}
