@@ -29,7 +29,7 @@ namespace sage50_bridge
 
         public partial class SplitInfo
         {
-            object splitData;
+            dynamic splitData;
             public WorkSpace Workspace;
             public int ID;
             public short TaxCode;

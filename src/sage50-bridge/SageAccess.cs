@@ -6,8 +6,6 @@ namespace sage50_bridge
 {
     partial class SageAccess
     {
-        public WorkSpace Workspace;
-        
         // achieves "Pagination" of splits by selecting the start index and count from the total set of Splits loaded in Sage 50
         public void GetSplitsByRange(int start, int count)
         {
