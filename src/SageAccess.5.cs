@@ -31,6 +31,7 @@ namespace sage50_bridge
                     header = HeaderCache[accountRef];
                 }
                 // Find invoice in question
+                if (spId > header.Fields("LAST_SPLIT").Value) header.MoveLast();
                 while (spId < header.Fields("FIRST_SPLIT").Value || spId > header.Fields("LAST_SPLIT").Value)
                 {
                     if (!header.MovePrev())
