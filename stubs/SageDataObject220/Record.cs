@@ -70,7 +70,8 @@ namespace SageDataObject220
         public bool Find(bool partial)
         {
             string account = (string)Buffer["ACCOUNT_REF"];
-            int n = Rows().FirstOrDefault(r => (string)company.Table(table)[r - 1]["ACCOUNT_REF"] == account);
+            JArray records = company.Table(table);
+            int n = Rows().FirstOrDefault(r => (string)records[r - 1]["ACCOUNT_REF"] == account);
             return n > 0 && MoveTo(n);
         }
 
