@@ -10,6 +10,7 @@ namespace sage50_bridge
     {
         partial class SplitDump
         {
+            public int recordCount;
             public List<int> recordNumber = new List<int>();
             public List<int> headerNumber = new List<int>();
             public List<short> deletedFlag = new List<short>();
@@ -25,20 +26,6 @@ namespace sage50_bridge
             {
                 return JsonConvert.SerializeObject(this);
             }
-        }
-
-        public partial class SplitInfo
-        {
-            dynamic splitData;
-            public WorkSpace Workspace;
-            public int ID;
-            public short TaxCode;
-            public decimal NetAmount;
-            public decimal TaxAmount;
-            public decimal PaidAmount;
-            public string Details;
-            public decimal Outstanding;
-            public string AccountRef;
         }
     }
 }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using SageDataObject220;
 using System;
+using System.Collections.Generic;
 
 namespace sage50_bridge
 {
@@ -8,6 +9,19 @@ namespace sage50_bridge
     {
         public partial class SplitInfo
         {
+            private static Dictionary<string, object> HeaderCache = new Dictionary<string, object>();
+
+            dynamic splitData;
+            public WorkSpace Workspace;
+            public int ID;
+            public short TaxCode;
+            public decimal NetAmount;
+            public decimal TaxAmount;
+            public decimal PaidAmount;
+            public string Details;
+            public decimal Outstanding;
+            public string AccountRef;
+
             public SplitInfo(int spId, string accountRef, WorkSpace ws)
             {
                 this.Workspace = ws;

@@ -4,11 +4,6 @@ namespace sage50_bridge
 {
     internal partial class SageAccess
     {
-        public partial class SplitInfo
-        {
-            private static Dictionary<string, object> HeaderCache = new Dictionary<string, object>();
-        }
-
         public class PayInFullResult
         {
             public bool                    imported;

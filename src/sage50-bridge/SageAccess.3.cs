@@ -17,11 +17,8 @@ namespace sage50_bridge
             public List<decimal> amountPaid = new List<decimal>();
             public List<decimal> amountNet = new List<decimal>();
             public List<decimal> amountTax = new List<decimal>();
-            public string toJSON() => JsonConvert.SerializeObject(this);
-        }
-        private partial class SplitDump
-        {
             public int recordCount;
+            public string toJSON() => JsonConvert.SerializeObject(this);
         }
     }
 }
