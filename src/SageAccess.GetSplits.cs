@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using SageDataObject220;
 
 namespace sage50_bridge
 {

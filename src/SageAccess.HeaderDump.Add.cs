@@ -1,7 +1,4 @@
 using System;
-using System.Data.SqlClient;
-using System.Data.Odbc;
-using Newtonsoft.Json;
 
 namespace sage50_bridge
 {

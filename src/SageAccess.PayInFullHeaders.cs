@@ -1,11 +1,7 @@
-using Microsoft.Win32;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using SageDataObject220;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security;
 
 namespace sage50_bridge
 {

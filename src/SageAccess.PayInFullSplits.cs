@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using SageDataObject220;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SageDataObject220;
-using System.Dynamic;
 using Newtonsoft.Json;
 
 namespace sage50_bridge

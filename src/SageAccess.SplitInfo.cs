@@ -1,4 +1,3 @@
-using Newtonsoft.Json.Linq;
 using SageDataObject220;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using SageDataObject220;
 using System.Collections.Generic;
 
