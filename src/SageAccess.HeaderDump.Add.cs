@@ -6,17 +6,17 @@ namespace sage50_bridge
     {
         private partial class HeaderDump
         {
-            public void add(dynamic stuff)
+            public void add(dynamic s)
             {
-                recordNumber.Add(stuff.RecordNumber);
-                accountRef.Add(stuff.Fields("ACCOUNT_REF").Value);
-                deletedFlag.Add(stuff.Fields("DELETED_FLAG").Value);
-                details.Add(stuff.Fields("DETAILS").Value);
-                invRef.Add(stuff.Fields("INV_REF").Value);
-                type.Add(stuff.Fields("TYPE").Value);
-                amountPaid.Add(Convert.ToDecimal(stuff.Fields("AMOUNT_PAID").Value));
-                amountNet.Add(Convert.ToDecimal(stuff.Fields("NET_AMOUNT").Value));
-                amountTax.Add(Convert.ToDecimal(stuff.Fields("TAX_AMOUNT").Value));
+                recordNumber.Add(s.RecordNumber);
+                accountRef.Add(s.Fields("ACCOUNT_REF").Value);
+                deletedFlag.Add(s.Fields("DELETED_FLAG").Value);
+                details.Add(s.Fields("DETAILS").Value);
+                invRef.Add(s.Fields("INV_REF").Value);
+                type.Add(s.Fields("TYPE").Value);
+                amountPaid.Add(Convert.ToDecimal(s.Fields("AMOUNT_PAID").Value));
+                amountNet.Add(Convert.ToDecimal(s.Fields("NET_AMOUNT").Value));
+                amountTax.Add(Convert.ToDecimal(s.Fields("TAX_AMOUNT").Value));
             }
         }
     }

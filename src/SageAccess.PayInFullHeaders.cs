@@ -25,23 +25,23 @@ namespace sage50_bridge
                 JSONOut.Progress("read", i+1, headers.Count);
             }
 
-            TransactionPost allocPayment = Workspace.CreateObject("TransactionPost");
+            TransactionPost receiptPost = Workspace.CreateObject("TransactionPost");
 
             // sales ledger header record
-            allocPayment.Header.Fields("ACCOUNT_REF").Value = accountRef;
-            allocPayment.Header.Fields("BANK_CODE").Value = bankCode;
-            allocPayment.Header.Fields("DATE").Value = DateTime.Today;
-            allocPayment.Header.Fields("POSTED_DATE").Value = DateTime.Today;
-            allocPayment.Header.Fields("TYPE").Value = (byte) 3;
-            allocPayment.Header.Fields("INV_REF").Value = reference;
-            allocPayment.Header.Fields("DETAILS").Value = details;
+            receiptPost.Header.Fields("ACCOUNT_REF").Value = accountRef;
+            receiptPost.Header.Fields("BANK_CODE").Value = bankCode;
+            receiptPost.Header.Fields("DATE").Value = DateTime.Today;
+            receiptPost.Header.Fields("POSTED_DATE").Value = DateTime.Today;
+            receiptPost.Header.Fields("TYPE").Value = (byte) 3;
+            receiptPost.Header.Fields("INV_REF").Value = reference;
+            receiptPost.Header.Fields("DETAILS").Value = details;
 
             ret.receiptValueTotal = 0.0m;
             foreach (var split in splits)
                 ret.receiptValueTotal += split.Outstanding;
 
             // sales ledger detail record - this will hold the payment
-            var item = allocPayment.Items.Add();
+            var item = receiptPost.Items.Add();
 
             item.Fields("TYPE").Value = (byte) 3;
             item.Fields("NOMINAL_CODE").Value = bankCode;
@@ -54,11 +54,11 @@ namespace sage50_bridge
             if (ret.receiptValueTotal <= 0.0m)
                 throw new Exception("No payment to make. Oustanding payment is nil.");
 
-            if (allocPayment.Update())
+            if (receiptPost.Update())
             {
                 ret.imported = true;
 
-                int document = allocPayment.Header.Fields("FIRST_SPLIT").Value;
+                int firstSplitId = receiptPost.Header.Fields("FIRST_SPLIT").Value;
 
                 for (int i = 0; i < splits.Count; ++i)
                 {
@@ -67,7 +67,7 @@ namespace sage50_bridge
                     // Skip splits that are already all paid
                     if (split.Outstanding > 0.0m)
                     {
-                        if (allocPayment.AllocatePayment(split.ID, document, Convert.ToDouble(split.Outstanding), DateTime.Today))
+                        if (receiptPost.AllocatePayment(split.ID, firstSplitId, Convert.ToDouble(split.Outstanding), DateTime.Today))
                         {
                             //Success
                             ret.receiptValueAllocated += split.Outstanding;
@@ -84,8 +84,7 @@ namespace sage50_bridge
             }
             else
             {
-                var err = "Receipt for " + ret.receiptValueTotal + " could not be posted";
-                throw new Exception(err);
+                throw new Exception("Receipt for " + ret.receiptValueTotal + " could not be posted");
             }
 
             JSONOut.Data(ret);

@@ -97,14 +97,14 @@ namespace sage50_bridge
         {
             Connect();
             HeaderDump ret = new HeaderDump();
-            dynamic si = Workspace.CreateObject("HeaderData");
-            ret.recordCount = si.Count;
+            dynamic data = Workspace.CreateObject("HeaderData");
+            ret.recordCount = data.Count;
 
             for (int offset = 0; offset < count; offset++)
             {
-                si.Read(start + offset);
-                if (si.RecordNumber != start + offset) break;
-                ret.add(si);
+                data.Read(start + offset);
+                if (data.RecordNumber != start + offset) break;
+                ret.add(data);
             }
             JSONOut.Data(ret);
         }
@@ -113,13 +113,13 @@ namespace sage50_bridge
         {
             Connect();
             HeaderDump ret = new HeaderDump();
-            dynamic si = Workspace.CreateObject("HeaderData");
-            ret.recordCount = si.Count;
+            dynamic data = Workspace.CreateObject("HeaderData");
+            ret.recordCount = data.Count;
 
-            foreach (int i in headers)
+            foreach (int header in headers)
             {
-                si.Read(i);
-                ret.add(si);
+                data.Read(header);
+                ret.add(data);
             }
             JSONOut.Data(ret);
         }
