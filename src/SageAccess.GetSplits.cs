@@ -12,7 +12,7 @@ namespace sage50_bridge
             var result = new SplitDump();
             dynamic data = Workspace.CreateObject("SplitData");
 
-            result.recordCount = (int)data.Count;
+            result.recordCount = data.Count;
 
             for (var i = 0; i < count; i++)
             {
@@ -36,7 +36,7 @@ namespace sage50_bridge
             var result = new SplitDump();
             dynamic data = Workspace.CreateObject("SplitData");
 
-            result.recordCount = (int)data.Count;
+            result.recordCount = data.Count;
 
             foreach (var split in splits)
             {

@@ -6,7 +6,7 @@ namespace sage50_bridge
 {
     partial class SageAccess
     {
-        private partial class InvoiceDump
+        private class InvoiceDump
         {
             public int recordCount;
 

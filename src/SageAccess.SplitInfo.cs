@@ -6,7 +6,7 @@ namespace sage50_bridge
 {
     internal partial class SageAccess
     {
-        public partial class SplitInfo
+        public class SplitInfo
         {
             private static Dictionary<string, object> HeaderCache = new Dictionary<string, object>();
 

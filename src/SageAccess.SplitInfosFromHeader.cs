@@ -5,7 +5,6 @@ namespace sage50_bridge
 {
     partial class SageAccess
     {
-        #region splits
         public List<SplitInfo> getSplitInfosFromHeader(int hID, string accountRef, WorkSpace ws)
         {
             List<SplitInfo> splits = new List<SplitInfo>();
@@ -23,5 +22,4 @@ namespace sage50_bridge
             return splits;
         }
     }
-    #endregion
 }
